@@ -30,7 +30,7 @@ namespace DoxygenBrowserAddin.Controller
         private const string CMD_NAVIGATEFROMHERE = "NavigateFromHere";
         private const string CMD_DOXYGENWINDOW = "DoxygenWindow";
         private const string CMD_DOXYGENCONFIG = "DoxygenConfig";
-        private const string DOXDOC_HOMEPAGE = "\\main.html";
+        public const string DOXDOC_HOMEPAGE = "\\main.html";
 
 
         private DTE2 _applicationObject;
@@ -168,7 +168,7 @@ namespace DoxygenBrowserAddin.Controller
                 _toolWindowControl = (DoxygenBrowserAddin.Views.DoxygenBrowser)_toolWindow.Object;
                 _toolWindowControl.SetController(this);
                 _toolWindow.IsFloating = false;
-                _toolWindow.WindowState = vsWindowState.vsWindowStateDocked;
+                _toolWindow.WindowState = vsWindowState.vsWindowStateNormal;
 
             }
             catch (Exception ex)
@@ -229,6 +229,15 @@ namespace DoxygenBrowserAddin.Controller
         }
 
         #region handlers_block
+        void createHandlers()
+        {
+            // The event objects are kept in fields so the handlers stay hooked.
+            _events = (Events2)_applicationObject.Events;
+            _solutionEvents = _events.SolutionEvents;
+            _solutionEvents.Opened += new _dispSolutionEvents_OpenedEventHandler(OnSolutionOpened);
+            _solutionEvents.AfterClosing += new _dispSolutionEvents_AfterClosingEventHandler(OnAfterClosing);
+        }
+
         #region close_open_events
         /// <summary>
         /// Clears any previous solution's state first, then loads the ".doxproj" next to the

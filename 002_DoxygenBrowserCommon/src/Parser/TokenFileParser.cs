@@ -39,7 +39,10 @@ namespace DoxygenBrowser.Common.Parser
         /// <param name="data">The data.</param>
         public void Parser(String strFilePath, object data)
         {
-            
+            using (StreamReader streamReader = new StreamReader(strFilePath))
+            {
+                Parser(streamReader);
+            }
         }
 
         /// <summary>
