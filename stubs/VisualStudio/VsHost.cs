@@ -51,7 +51,6 @@ namespace VsStandIn
         public DTE2 Dte { get; private set; }
         public MenuStrip MainMenu { get; private set; }
         public SplitContainer Split { get; private set; }
-        public Control ToolWindowPanel { get { return Split.Panel2; } }
         public TextBox Editor { get; private set; }
         public string FilePath { get; private set; }
         public Dictionary<Keys, string> EditorBindings { get; private set; }

@@ -12,9 +12,11 @@ namespace VsStandIn
 {
     public class DTE2
     {
+        private VsHost _host;
+
         public DTE2(VsHost host)
         {
-            Host = host;
+            _host = host;
             Solution = new Solution();
             Events = new Events2();
             Commands = new Commands2(host);
@@ -22,7 +24,6 @@ namespace VsStandIn
             CommandBars = new CommandBars(new CommandBar(host.MainMenu.Items));
         }
 
-        public VsHost Host { get; private set; }
         public Solution Solution { get; private set; }
         public Events2 Events { get; private set; }
         public Commands2 Commands { get; private set; }
@@ -34,7 +35,7 @@ namespace VsStandIn
         /// </summary>
         public Document ActiveDocument
         {
-            get { return Host.FilePath == null ? null : new Document(Host.Editor); }
+            get { return _host.FilePath == null ? null : new Document(_host.Editor); }
         }
     }
 
@@ -148,14 +149,14 @@ namespace VsStandIn
             set
             {
                 string[] parts = ((string)value).Split(new string[] { "::" }, StringSplitOptions.None);
-                Keys keys = Keys.None;
-                foreach (string key in parts[parts.Length - 1].Split('+'))
-                {
-                    keys |= key == "CTRL" ? Keys.Control : key == "SHIFT" ? Keys.Shift : key == "ALT" ? Keys.Alt : (Keys)Enum.Parse(typeof(Keys), key, true);
-                }
                 if (parts.Length != 2 || parts[0] != "Text Editor")
                 {
                     throw new ArgumentException("Unknown binding scope: " + value);
+                }
+                Keys keys = Keys.None;
+                foreach (string key in parts[1].Split('+'))
+                {
+                    keys |= key == "CTRL" ? Keys.Control : key == "SHIFT" ? Keys.Shift : key == "ALT" ? Keys.Alt : (Keys)Enum.Parse(typeof(Keys), key, true);
                 }
                 _host.EditorBindings[keys] = Name;
                 _bindings = value;
@@ -257,7 +258,7 @@ namespace VsStandIn
             _host = host;
             Object = control;
             control.Dock = DockStyle.Fill;
-            host.ToolWindowPanel.Controls.Add(control);
+            host.Split.Panel2.Controls.Add(control);
         }
 
         public object Object { get; private set; }

@@ -1,3 +1,4 @@
+// Sample source for the Visual Studio stand-in: open it in the editor and press CTRL+Q.
 namespace Sample
 {
     /// <summary>
