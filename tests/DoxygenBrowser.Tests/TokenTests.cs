@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 using System.Xml;
 using DoxygenBrowser.Common.InOut;
 using DoxygenBrowser.Common.Model;
@@ -15,12 +16,15 @@ namespace DoxygenBrowser.Tests
 {
     public class TokenTests
     {
-        // Laid out as Doxygen writes it, each element on a line of its own.
+        // Laid out as Doxygen writes it, each element on a line of its own, with an empty and an
+        // unlisted TokenIdentifier child; COMPACT holds the same with no whitespace between elements.
         const string TOKENS = @"<Tokens>
   <Token>
     <TokenIdentifier>
       <Name>Outer::N::C</Name>
       <Type>cl</Type>
+      <Scope/>
+      <Unlisted>x</Unlisted>
     </TokenIdentifier>
     <Path>c.html</Path>
   </Token>
@@ -50,6 +54,7 @@ namespace DoxygenBrowser.Tests
     <Path>c_8cs.html</Path>
   </Token>
 </Tokens>";
+        static readonly string COMPACT = Regex.Replace(TOKENS, @">\s+<", "><");
 
         static string write(string strText)
         {
@@ -70,10 +75,12 @@ namespace DoxygenBrowser.Tests
             return codeLocation;
         }
 
-        [Fact]
-        public void TokenFileIsLoadedAndFoundByCodeLocation()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TokenFileIsLoadedAndFoundByCodeLocation(bool bCompact)
         {
-            TokenDictionaryLoader loader = new TokenDictionaryLoader(write(TOKENS));
+            TokenDictionaryLoader loader = new TokenDictionaryLoader(write(bCompact ? COMPACT : TOKENS));
             loader.Process();
             TokenDictionary dictionary = loader.TokenDictionary;
 
@@ -92,21 +99,23 @@ namespace DoxygenBrowser.Tests
             Assert.Throws<XmlException>(() => new TokenFileParser().Parser(strPath, null));
         }
 
-        [Fact]
-        public void DocsetParserReadsTokensAndEndsAt100()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DocsetParserReadsTokensAndEndsAt100(bool bCompact)
         {
             List<string> names = new List<string>();
             List<int> progress = new List<int>();
             DocsetParser parser = new DocsetParser();
-            parser.TokenAddedEvent += (sender, e) => names.Add(e.TokenIdentifier.GetNormName());
+            parser.TokenAddedEvent += (sender, e) => names.Add(e.TokenIdentifier.GetNormName() + "#" + e.FileLocation.Anchor);
             parser.ProgressChangedEvent += (sender, e) => progress.Add(e.ProgressPercentage);
 
-            using (FileStream stream = File.OpenRead(write(TOKENS)))
+            using (FileStream stream = File.OpenRead(write(bCompact ? COMPACT : TOKENS)))
             {
                 parser.Parse(stream);
             }
 
-            Assert.Equal(new[] { "Outer::N::C", "Outer::N::C::V", "Outer::N::C::F", "" }, names);
+            Assert.Equal(new[] { "Outer::N::C#", "Outer::N::C::V#v", "Outer::N::C::F#f", "#" }, names);
             Assert.Equal(100, progress[progress.Count - 1]);
         }
 

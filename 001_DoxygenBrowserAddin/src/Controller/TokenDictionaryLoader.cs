@@ -38,9 +38,11 @@ namespace DoxygenBrowserAddin.Controller
         {            
             TokenFileParser parser = new TokenFileParser();
             // The token file is read as ASCII.
-            StreamReader streamReader = new StreamReader(_strTokenFilePath, Encoding.ASCII);
-            parser.TokenAddedEvent += new EventHandler<TokenAddedEventArgs>(HandleTokenAdded);
-            parser.Parser(streamReader);                        
+            using (StreamReader streamReader = new StreamReader(_strTokenFilePath, Encoding.ASCII))
+            {
+                parser.TokenAddedEvent += new EventHandler<TokenAddedEventArgs>(HandleTokenAdded);
+                parser.Parser(streamReader);                        
+            }
         }
 
         public void Stop()

@@ -109,7 +109,7 @@ namespace DoxygenBrowser.Common.Parser
             TokenIdentifier tokenIdentifier = null;
             FileLocation fileLocation = new FileLocation();
 
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
@@ -120,16 +120,19 @@ namespace DoxygenBrowser.Common.Parser
                             break;
                         case PATH_ELEMENT:
                             {
+                                // ReadElementString already moves onto the next node, so the
+                                // loop goes on without reading again.
                                 fileLocation.Path = reader.ReadElementString();
-                                break;
+                                continue;
                             }
                         case ANCHOR_ELEMENT:
                             {
                                 fileLocation.Anchor = reader.ReadElementString();
-                                break;
+                                continue;
                             }
                     }
                 }
+                reader.Read();
             }
 
             // Raised once per Token even when it had no TokenIdentifier, in which case listeners
@@ -143,34 +146,36 @@ namespace DoxygenBrowser.Common.Parser
 
             // Consumes the TokenIdentifier start tag, so the loop sees only its child elements.
             reader.ReadStartElement();
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
+                    // Every child, known or not, must hold text only; a child with nested elements
+                    // makes ReadElementContentAsString throw XmlException. It reads an empty child
+                    // too and moves onto the node after the child, so the loop reads no further.
                     switch (reader.Name)
                     {
                         case NAME_ELEMENT:
-                            // ReadString leaves the reader on the child's end tag, which
-                            // ReadEndElement below consumes.
-                            tokenIdentifier.Name = reader.ReadString();
+                            tokenIdentifier.Name = reader.ReadElementContentAsString();
                             break;
                         case APILANGUAGE_ELEMENT:
-                            tokenIdentifier.APILanguage = reader.ReadString();
+                            tokenIdentifier.APILanguage = reader.ReadElementContentAsString();
                             break;
                         case TYPE_ELEMENT:
-                            tokenIdentifier.Type = reader.ReadString();
+                            tokenIdentifier.Type = reader.ReadElementContentAsString();
                             break;
                         case SCOPE_ELEMENT:
                             {
-                                tokenIdentifier.Scope = reader.ReadString();
+                                tokenIdentifier.Scope = reader.ReadElementContentAsString();
                                 break;
                             }
+                        default:
+                            reader.ReadElementContentAsString();
+                            break;
                     }
-
-                    // Every child, known or not, must hold text only; a child with nested elements
-                    // makes this throw XmlException.
-                    reader.ReadEndElement();
+                    continue;
                 }
+                reader.Read();
             }
 
             return tokenIdentifier;

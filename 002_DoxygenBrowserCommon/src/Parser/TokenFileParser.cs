@@ -116,7 +116,7 @@ namespace DoxygenBrowser.Common.Parser
             TokenIdentifier tokenId = null;
             FileLocation fileLocation = new FileLocation();            
 
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
@@ -127,17 +127,19 @@ namespace DoxygenBrowser.Common.Parser
                             break;
                         case PATH_ELEMENT:
                             // ReadElementString needs a text-only element and throws XmlException
-                            // if Path holds child elements.
+                            // if Path holds child elements. It moves onto the node after the end
+                            // tag, so the loop goes on without reading again.
                             fileLocation.Path = reader.ReadElementString();
-                            break;
+                            continue;
                         case ANCHOR_ELEMENT:
                             fileLocation.Anchor = reader.ReadElementString();
-                            break;
+                            continue;
                         default:
                             break;
                     }
                    
                 }
+                reader.Read();
             }
 
             // Raised only after the whole Token has been read. If Path or Anchor appears twice,
@@ -153,33 +155,38 @@ namespace DoxygenBrowser.Common.Parser
             // children.
             reader.ReadStartElement();
 
-            while(reader.Read())
+            while(!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
                     switch (reader.Name)
                     {
                         case NAME_ELEMENT:
-                            tokenId.Name = reader.ReadString();
+                            tokenId.Name = reader.ReadElementContentAsString();
                             break;
 
                         case APILANGUAGE_ELEMENT:
-                            tokenId.APILanguage = reader.ReadString();
+                            tokenId.APILanguage = reader.ReadElementContentAsString();
                             break;
 
                         case TYPE_ELEMENT:
-                            tokenId.Type = reader.ReadString();
+                            tokenId.Type = reader.ReadElementContentAsString();
                             break;
 
                         case SCOPE_ELEMENT:
-                            tokenId.Scope = reader.ReadString();
+                            tokenId.Scope = reader.ReadElementContentAsString();
+                            break;
+
+                        default:
+                            reader.ReadElementContentAsString();
                             break;
                     }
-                    // Each child must be Name, APILanguage, Type or Scope holding only text. Any
-                    // other child, even an empty one, leaves the reader off an end tag, and
-                    // ReadEndElement throws XmlException.
-                    reader.ReadEndElement();
+                    // Each child, listed or not, must hold only text, or ReadElementContentAsString
+                    // throws XmlException; an empty one reads as empty. It moves onto the node after
+                    // the child, so the loop goes on without reading again.
+                    continue;
                 }
+                reader.Read();
             }
 
             // Fields missing from the file stay null, and GetNormName then treats the token as
