@@ -137,9 +137,9 @@ namespace DoxygenBrowserAddin.Controller
             _cmdShowDoxBrowser.QueryStatus(vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref objOut);
             if (Convert.ToInt32(status & vsCommandStatus.vsCommandStatusEnabled) == Convert.ToInt32(vsCommandStatus.vsCommandStatusEnabled))
             {
-                object loginVarIn = null;
-                object loginVarOut = null;
-                _cmdShowDoxBrowser.Execute(EnvDTE.vsCommandExecOption.vsCommandExecOptionDoDefault, ref loginVarIn, ref loginVarOut);
+                object varIn = null;
+                object varOut = null;
+                _cmdShowDoxBrowser.Execute(EnvDTE.vsCommandExecOption.vsCommandExecOptionDoDefault, ref varIn, ref varOut);
             }
         }
 

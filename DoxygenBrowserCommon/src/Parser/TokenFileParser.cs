@@ -95,12 +95,12 @@ namespace DoxygenBrowser.Common.Parser
             }
         }
 
-        private XmlReader createXmlReader(Stream streamReader)
+        private XmlReader createXmlReader(Stream stream)
         {
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.CheckCharacters = false;
             
-            XmlReader reader = XmlReader.Create(streamReader, new XmlReaderSettings());
+            XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings());
 
             return reader;
         }
