@@ -167,7 +167,7 @@ namespace DoxygenBrowserAddin
             {
                 // Commands are looked up by their full name, ProgID plus short name, matching
                 // AddInCommand.CommandName.
-                command = (Command)commands.Item(_addInInstance.ProgID + "." + name, -1);
+                command = commands.Item(_addInInstance.ProgID + "." + name, -1);
             }
             catch (System.ArgumentException)
             {

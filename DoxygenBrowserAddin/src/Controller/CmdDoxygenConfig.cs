@@ -26,12 +26,12 @@ namespace DoxygenBrowserAddin.Controller
             base.QueryStatus(neededText, ref status, ref commandText);
 
             Solution solution = _controller.Application.Solution;
-            status = (vsCommandStatus)((int)status & ~((int)vsCommandStatus.vsCommandStatusEnabled));
+            status &= ~vsCommandStatus.vsCommandStatusEnabled;
             // Enabled only while a solution is open, because the settings path comes from the
             // solution location.
-            if ((solution != null) && ((_Solution)solution).IsOpen)
+            if ((solution != null) && solution.IsOpen)
             {
-                status = (vsCommandStatus)((int)status | (int)vsCommandStatus.vsCommandStatusEnabled);
+                status |= vsCommandStatus.vsCommandStatusEnabled;
             }
         }
 

@@ -51,10 +51,10 @@ namespace DoxygenBrowserAddin.Controller
             Solution solution = _controller.Application.Solution;
             // Starts with enabled cleared; only an open solution with a loaded dictionary turns it
             // back on.
-            status = (vsCommandStatus)((int)status & ~((int)vsCommandStatus.vsCommandStatusEnabled));
-            if ((solution != null) && ((_Solution)solution).IsOpen && _controller.IsDictionaryLoaded)
+            status &= ~vsCommandStatus.vsCommandStatusEnabled;
+            if ((solution != null) && solution.IsOpen && _controller.IsDictionaryLoaded)
             {                
-                status = (vsCommandStatus)((int)status | (int)vsCommandStatus.vsCommandStatusEnabled);                
+                status |= vsCommandStatus.vsCommandStatusEnabled;
             }
         }
 

@@ -135,7 +135,7 @@ namespace DoxygenBrowserAddin.Controller
 
             // Always queries and runs the show-browser command, whatever command is passed in.
             _cmdShowDoxBrowser.QueryStatus(vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref objOut);
-            if (Convert.ToInt32(status & vsCommandStatus.vsCommandStatusEnabled) == Convert.ToInt32(vsCommandStatus.vsCommandStatusEnabled))
+            if ((status & vsCommandStatus.vsCommandStatusEnabled) == vsCommandStatus.vsCommandStatusEnabled)
             {
                 object varIn = null;
                 object varOut = null;
