@@ -50,18 +50,17 @@ namespace DoxygenBrowserAddin
         /// </summary>
         public CommandBar AddCommandMenu(string name, CommandBars commandBars)
         {
-            CommandBars cmdbars = commandBars; 
             CommandBar popup = null;
 
             try
             {
                 try
                 {
-                    popup = cmdbars.Add(name, MsoBarPosition.msoBarPopup, false, false);
+                    popup = commandBars.Add(name, MsoBarPosition.msoBarPopup, false, false);
                 }
                 catch (ArgumentException)
                 {
-                    popup = cmdbars[name];
+                    popup = commandBars[name];
                 }
             }
             catch
@@ -130,7 +129,7 @@ namespace DoxygenBrowserAddin
                     command.AddControl(bar, 1);
                 }
             }
-            catch (System.ArgumentException ex)
+            catch (System.ArgumentException)
             {
             }
 

@@ -80,9 +80,7 @@ namespace DoxygenBrowserAddin.Controller
         #region Methods
         public virtual bool Execute(vsCommandExecOption executeOption, ref object varIn, ref object varOut)
         {
-            bool bExecuted = true;
-
-            return bExecuted;
+            return true;
         }
         /// <summary>
         /// Subclasses call this first and then clear or set the enabled bit on the result.

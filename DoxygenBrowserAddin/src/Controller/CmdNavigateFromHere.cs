@@ -74,7 +74,6 @@ namespace DoxygenBrowserAddin.Controller
                     TextSelection selection = (TextSelection)dte.ActiveDocument.Selection;                    
                     TextPoint selectionStartPoint = selection.ActivePoint;                    
                     FileCodeModel fileCodeModel = dte.ActiveDocument.ProjectItem.FileCodeModel;
-                    string strMessage = "";
                     // Asks for each kind separately because one point can sit inside a namespace,
                     // a class and a function at once.
                     foreach (vsCMElement element in Enum.GetValues(typeof(vsCMElement)))
@@ -86,14 +85,13 @@ namespace DoxygenBrowserAddin.Controller
                             // skipped one at a time rather than ending the loop.
                             codeElement = fileCodeModel.CodeElementFromPoint(selectionStartPoint, element);
                         }
-                        catch (Exception e1)
+                        catch (Exception)
                         {
                         }
 
                         if (codeElement != null)
                         {
                             codeLocation.CodeScope.Add(element, codeElement.Name);
-                            strMessage += codeElement.Name + " (" + Convert.ToString(element) + ")" + "\n";
                         }                        
                     }
                 }

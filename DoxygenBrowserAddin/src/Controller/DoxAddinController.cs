@@ -282,7 +282,6 @@ namespace DoxygenBrowserAddin.Controller
             string strDocPath = GetHtmlDocFullPath();
             strDocPath = Path.Combine(strDocPath, "tokens.tdic");
 
-            TokenDictionary tokenDictionary = new TokenDictionary();            
             FileInfo fileInfo = new FileInfo(strDocPath);
             if (fileInfo.Exists)
             { 

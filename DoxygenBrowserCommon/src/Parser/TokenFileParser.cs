@@ -81,9 +81,7 @@ namespace DoxygenBrowser.Common.Parser
             // elements, including Tokens, are passed over.
             while (reader.Read())
             {
-                XmlNodeType nType = reader.NodeType;
-
-                if (nType == XmlNodeType.Element)
+                if (reader.NodeType == XmlNodeType.Element)
                 {
                     if (reader.Name == TOKEN_ELEMENT)
                     {
