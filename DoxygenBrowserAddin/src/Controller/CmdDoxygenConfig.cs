@@ -76,7 +76,7 @@ namespace DoxygenBrowserAddin.Controller
                 string strSolutionPath = System.IO.Path.GetDirectoryName( _controller.Application.Solution.FullName);
                 string strSolutionFile = System.IO.Path.GetFileNameWithoutExtension(_controller.Application.Solution.FileName);
 
-                string strDoxConfigPath = System.IO.Path.Combine(strSolutionPath, strSolutionFile + ".doxproj");
+                string strDoxConfigPath = System.IO.Path.Combine(strSolutionPath, strSolutionFile + DoxAddinController.DOXDOC_EXTENSION);
 
                 doxygenConfig = _controller.CreateDoxConfig(strDoxConfigPath);
             }
